@@ -34,7 +34,7 @@ namespace OptionManager
                 MediaInformation mediaInformation=null;
                                 
                 IXPathNavigable mediaFile =Utility.ReadXmlFile(prodManifestFilePath);
-                ProductInformation productInfo = ProductInformation.FromXmlElement(mediaFile.CreateNavigator().SelectSingleNode(PackageManifestSchema.ProductInformationXPath));
+                ProductInformation productInfo = ProductInformation.GetProductInformation(mediaFile.CreateNavigator().SelectSingleNode(PackageManifestSchema.ProductInformationXPath));
               
                 nodes = mediaFile.CreateNavigator().Select(PackageManifestSchema.MediaInfoXPath);
 
@@ -58,7 +58,7 @@ namespace OptionManager
                 MediaInformation mediaInformation = null;
 
                 IXPathNavigable mediaFile = Utility.ReadXmlFile(prodManifestFile);
-                ProductInformation productInfo = ProductInformation.FromXmlElement(mediaFile.CreateNavigator().SelectSingleNode(PackageManifestSchema.ProductInformationXPath));
+                ProductInformation productInfo = ProductInformation.GetProductInformation(mediaFile.CreateNavigator().SelectSingleNode(PackageManifestSchema.ProductInformationXPath));
 
                 nodes = mediaFile.CreateNavigator().Select(PackageManifestSchema.MediaInfoXPath);
 

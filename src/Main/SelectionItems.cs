@@ -32,6 +32,12 @@ namespace OptionManager
 
     public sealed class OptionSelectionResult
     {
+        public OptionSelectionResult()
+        {
+            _andFeatures = new List<string>();
+            _orFeatures = new List<string>();
+            _conflictFeatures = new List<string>();
+        }
         internal List<string> _andFeatures;
         internal List<string> _orFeatures;
         internal List<string> _conflictFeatures;

@@ -141,7 +141,7 @@ namespace OptionManager
             //robotware commoption
             foreach (Feature featureInfo in primarySysProductData.SelectedFeatures)
             {
-                if (primarySysProductData.RoboticsOptionObject.GetFeatureInformation(featureInfo.FeatureId).Classification == FeatureClassification.CommProtocol)
+                if (primarySysProductData.RoboticsOptionObject.GetFeatureInformation(featureInfo.FeatureId).Classification == FeatureType.CommProtocol)
                 {
                     content.Append("protocol " + primarySysProductData.RoboticsOptionObject.GetFeatureInformation(featureInfo.FeatureId).Name + ";");
                 }
@@ -170,7 +170,7 @@ namespace OptionManager
                 content.Append(":");
                 foreach (Feature featureinfo in primarySysProductData.SelectedFeatures)
                 {
-                    if ((featureinfo.RobotNumber == robotNumber) && (primarySysProductData.RoboticsOptionObject.GetFeatureInformation(featureinfo.FeatureId).Classification == FeatureClassification.RobotOption))
+                    if ((featureinfo.RobotNumber == robotNumber) && (primarySysProductData.RoboticsOptionObject.GetFeatureInformation(featureinfo.FeatureId).Classification == FeatureType.RobotFeature))
                         content.Append("\t" + primarySysProductData.RoboticsOptionObject.GetFeatureInformation(featureinfo.FeatureId).Name + ";");
                 }
                 content.Append("");
@@ -244,7 +244,7 @@ namespace OptionManager
                 xmlDoc.WriteAttributeString("version", product.Version.ToString());
                 xmlDoc.WriteAttributeString("name", product.Name);
 
-                ICollection<Feature> featurelist = settingsInputData.RoboticsOptionObject.GetProductFeatures(product, settingsInputData.SelectedFeatures);
+                IEnumerable<Feature> featurelist = settingsInputData.RoboticsOptionObject.GetProductFeatures(product, settingsInputData.SelectedFeatures);
                 xmlDoc.WriteStartElement("SelectedFeatures");
                
                 foreach (Feature info in featurelist)

@@ -12,6 +12,8 @@ namespace OptionManager
         private string licenseSerialNumber;
         private string robotWareVersion; 
         private RoboticsOption roboticsOption;
+        private ICollection<UniversalRobotInfo> universalRobotsInfo;
+        private ICollection<HardwareInfo> robotsInfo;
 
         public string KeyIdFilePath
         {
@@ -70,6 +72,48 @@ namespace OptionManager
             set
             {
                 this.roboticsOption = value;
+            }
+        }
+
+        public ICollection<Feature> SelectedFeatures
+        {
+            get
+            {
+                if (this.prodSelectedOptionsInfo == null)
+                {
+                    return null;
+                }
+
+                List<Feature> selectedFeatures = new List<Feature>();
+                foreach (ProductSelectedOptionsInfo productSelectedOptions in this.prodSelectedOptionsInfo)
+                {
+                    selectedFeatures.AddRange(productSelectedOptions.SelectedFeatures);
+                }
+                return selectedFeatures;
+            }
+        }
+
+        public ICollection<UniversalRobotInfo> UniversalRobotsInfo
+        {
+            get
+            {
+                return this.universalRobotsInfo;
+            }
+            set
+            {
+                this.universalRobotsInfo = value;
+            }
+        }
+
+        public ICollection<HardwareInfo> RobotsInfo
+        {
+            get
+            {
+                return this.robotsInfo;
+            }
+            set
+            {
+                this.robotsInfo = value;
             }
         }
 

@@ -15,7 +15,7 @@ namespace OptionManager
             {
                 throw new ArgumentException("OptionManager5.0.7 file does not exist: " + Path.GetFileName(productManifestPath));
             }
-            ValidateProductManifest(new ProductManifestReader(productManifestPath));
+            ValidateProductManifest(ProductManifestReader.ProductManifestFileReader(productManifestPath));
         }
 
         private static void ValidateProductManifest(ProductManifestReader product)

@@ -156,7 +156,7 @@ namespace OptionManager
         ///  manifest file.</returns>
         public static IEnumerable<FeatureInformation> GetFeatureInformation(string productManifestFilePath)
         {
-            XmlDocument productManifestDocument =
+            IXPathNavigable productManifestDocument =
                 Utility.ReadXmlFile(productManifestFilePath);
 
             var features = new List<FeatureInformation>();
@@ -178,7 +178,7 @@ namespace OptionManager
         ///  manifest file.</returns>
         public static IEnumerable<FeatureInformation> GetFeatureInformation(MemoryStream productManifest)
         {
-            XmlDocument productManifestDocument =
+            IXPathNavigable productManifestDocument =
                 Utility.ReadXmlFile(productManifest);
 
             var features = new List<FeatureInformation>();

@@ -414,7 +414,7 @@ public class RoboticsOption
         if (conflictFeatures.Count() != 0)
         {
             result.Status = SelectionStatus.ConflictsExists;
-            result.ConflictFeatures.AddRange(conflictFeatures.ToList());
+            result._conflictFeatures.AddRange(conflictFeatures.ToList());
 
             return result;
         }
@@ -424,8 +424,8 @@ public class RoboticsOption
         if (dependenceFeatures != null)
         {
             result.Status = SelectionStatus.DependencySatisfied;
-            result.DependentFeatures.AddRange(dependenceFeatures.DependencyAndFeatures);
-            result.OrDependentFeatures.AddRange(dependenceFeatures.DependencyORFeatures);
+            result._andFeatures.AddRange(dependenceFeatures.DependencyAndFeatures);
+            result._orFeatures.AddRange(dependenceFeatures.DependencyORFeatures);
             selectionDB[robotNumber].Add(feature);
 
             return result;

@@ -40,7 +40,7 @@ namespace OptionManager
         {
             try
             {
-                IXPathNavigable objNav = DSLibrary.Utility.ReadXmlFile(productManifestFilePath);
+                IXPathNavigable objNav = Utility.ReadXmlFile(productManifestFilePath);
                 return GetConstraintsInformation(objNav);
             }
             catch (Exception ex)
@@ -302,7 +302,7 @@ namespace OptionManager
             try
             {
                 RulesInformation rulesRef = new RulesInformation();
-                IXPathNavigable objNav = DSLibrary.Utility.ReadXmlFile(productManifest);
+                IXPathNavigable objNav = Utility.ReadXmlFile(productManifest);
                 return GetConstraintsInformation(objNav);
             }
             catch (Exception ex)

@@ -1,15 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EvbevelSec;
 using System.Security.Cryptography;
 using System.Xml.Schema;
 
 namespace OptionManager
 {
-    internal static class c
+    internal static class SelectionHelper
     {
-        internal static SelectionItems eu(RoboticsOption option, Dependency ID, int RNr)
+        internal static SelectionItems GetDependencySelections(RoboticsOption option, Dependency ID, int RNr)
         {
             SelectionItems SI = new SelectionItems();
             SelectionItems w = SI;
@@ -22,7 +21,7 @@ namespace OptionManager
                     Stack<Feature> stack = new Stack<Feature>();
                     foreach (string n in item)
                     {
-                        stack.Push(eu(option, n, RNr));
+                        stack.Push(CreateFeature(option, n, RNr));
                     }
 
                     DependencySelection DS = new DependencySelection(stack);
@@ -79,9 +78,9 @@ namespace OptionManager
                 Stack<Feature> s = new Stack<Feature>();
                 foreach (string n in previous)
                 {
-                    s.Push(eu(option, n, Instnc));
+                    s.Push(CreateFeature(option, n, Instnc));
                 }
-                s.Push(eu(option, id, Instnc));
+                s.Push(CreateFeature(option, id, Instnc));
 
                 DependencySelection DS3 = new DependencySelection(s);
                 if (option.HasLicense(DS3))
@@ -98,12 +97,12 @@ namespace OptionManager
                     Stack<Feature> s = new Stack<Feature>();
                     foreach (string n in previous)
                     {
-                        s.Push(eu(option, n, Instnc));
+                        s.Push(CreateFeature(option, n, Instnc));
                     }
 
                     foreach (string m in item)
                     {
-                        s.Push(eu(option, m, Instnc));
+                        s.Push(CreateFeature(option, m, Instnc));
                     }
 
                     DependencySelection DS3 = new DependencySelection(s);
@@ -116,7 +115,7 @@ namespace OptionManager
                 List<Feature> orL = new List<Feature>();
                 foreach (string item in iD.DependencyORFeatures)
                 {
-                    orL.Add(eu(option, item, Instnc));
+                    orL.Add(CreateFeature(option, item, Instnc));
                 }
 
                 for (int i = 0; i < orL.Count; i++)
@@ -124,10 +123,10 @@ namespace OptionManager
                     Stack<Feature> _s = new Stack<Feature>();
                     foreach (string n in previous)
                     {
-                        _s.Push(eu(option, n, Instnc));
+                        _s.Push(CreateFeature(option, n, Instnc));
                     }
 
-                    _s.Push(eu(option, iD.FeatureId, Instnc));
+                    _s.Push(CreateFeature(option, iD.FeatureId, Instnc));
                     _s.Push(orL[i]);
 
                     AddFollowingSelections(ref items, option, _s, Instnc);
@@ -158,7 +157,7 @@ namespace OptionManager
 
                     foreach (string n in item)
                     {
-                        _s.Push(eu(option, n, robotNumber));
+                        _s.Push(CreateFeature(option, n, robotNumber));
                     }
 
                     DependencySelection d2 = new DependencySelection(_s);
@@ -178,7 +177,7 @@ namespace OptionManager
                     if (orD == null)
                     {
                         Stack<Feature> _s = features;
-                        _s.Push(eu(option, item, robotNumber));
+                        _s.Push(CreateFeature(option, item, robotNumber));
                         DependencySelection d3 = new DependencySelection(_s);
                         if (option.HasLicense(d3))
                         {
@@ -196,7 +195,7 @@ namespace OptionManager
 
                                 foreach (string n in queue)
                                 {
-                                    _s.Push(eu(option, n, robotNumber));
+                                    _s.Push(CreateFeature(option, n, robotNumber));
                                 }
 
                                 DependencySelection d2 = new DependencySelection(_s);
@@ -212,7 +211,7 @@ namespace OptionManager
                             List<Feature> _l = new List<Feature>();
                             foreach (string orItem in orD.DependencyORFeatures)
                             {
-                                _l.Add(eu(option, orItem, robotNumber));
+                                _l.Add(CreateFeature(option, orItem, robotNumber));
                             }
                             for (int j = 0; j < _l.Count; j++)
                             {
@@ -230,7 +229,7 @@ namespace OptionManager
             }
         }
 
-        internal static Feature eu(RoboticsOption option, string value, int robotNumber)
+        internal static Feature CreateFeature(RoboticsOption option, string value, int robotNumber)
         {
             if (option.GetFeatureInformation(value).Classification == FeatureType.ControlledByCPC_FeatureOnly)
                 return new Feature(value, 0);
@@ -420,7 +419,7 @@ namespace OptionManager
             return l;
         }
 
-        internal static void eu(string feature, RoboticsOption option, List<string> featureList, int id)
+        internal static void GetDependentFeatureIds(string feature, RoboticsOption option, List<string> featureList, int id)
         {
             featureList.Add(feature);
             List<string> L = GetDependentFeatures(feature, option, id);
@@ -464,7 +463,7 @@ namespace OptionManager
         private static List<string> GetDependentFeatures(string featureId, RoboticsOption option, int RNr)
         {
             List<string> result = new List<string>();
-            foreach (ProductManifestReader reader in option.dg)
+            foreach (ProductManifestReader reader in option.productsInfoDB)
             {
                 foreach (Dependency dependency in reader.RulesInfo.dependenciesDB)
                 {
@@ -509,11 +508,11 @@ namespace OptionManager
 
             return result;
         }
-        internal static Dependency qu(string wsp, RoboticsOption option, int RNr)
+        internal static Dependency GetFeatureDependency(string wsp, RoboticsOption option, int RNr)
         {
             Dependency _D2 = null;
 
-            foreach (ProductManifestReader xMD in option.dg)
+            foreach (ProductManifestReader xMD in option.productsInfoDB)
             {
                 foreach (Dependency _D in xMD.RulesInfo.dependenciesDB)
                 {
