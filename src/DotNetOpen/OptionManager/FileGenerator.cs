@@ -32,13 +32,13 @@ namespace OptionManager
                         throw new ArgumentException("Selected feature id is not valid!");
                     }
 
-                    datatowrite = Encoding.ASCII.GetBytes("");
+                    datatowrite = Encoding.ASCII.GetBytes(Environment.NewLine);
                     memWriter.Write(datatowrite, 0, datatowrite.Length);
 
                     datatowrite = Encoding.ASCII.GetBytes("[" + featureaddinfo.Name + "]");
                     memWriter.Write(datatowrite, 0, datatowrite.Length);
 
-                    datatowrite = Encoding.ASCII.GetBytes("");
+                    datatowrite = Encoding.ASCII.GetBytes(Environment.NewLine);
                     memWriter.Write(datatowrite, 0, datatowrite.Length);
 
                     foreach (FeatureData featureData in featureaddinfo.FeatureIdKeyData)
@@ -115,14 +115,14 @@ namespace OptionManager
             StringBuilder content = new StringBuilder();
 
             content.Append("[VERSION]");
-            content.Append("");
+            content.AppendLine();
             content.Append("system:");
             content.Append(primarySysProductData.SystemName);
-            content.Append("");
+            content.AppendLine();
             content.Append("serialnumber:");
             content.Append(primarySysProductData.LicenseSerialNumber);
-            content.Append("");
-            content.Append("");
+            content.AppendLine();
+            content.AppendLine();
 
             foreach (SystemFileProductInfo dat in sysInputsData)
             {
@@ -133,9 +133,9 @@ namespace OptionManager
                 content.Append(dat.ProductInfo.ProductIdentity.Name + "\"");
                 content.Append(" installationversion=\"");
                 content.Append(dat.ProductInfo.ProductIdentity.Version + "\"");
-                content.Append("/>");
+                content.AppendLine("/>");
             }
-            content.Append("");
+            content.AppendLine();
             content.Append("[PARAM]");
 
             //robotware commoption
@@ -147,7 +147,7 @@ namespace OptionManager
                 }
             }
 
-            content.Append("");
+            content.AppendLine();
 
             //robotware options
             List<int> robotNumbers = new List<int>();
@@ -164,8 +164,8 @@ namespace OptionManager
 
             foreach (int robotNumber in robotNumbers)
             {
-                content.Append("");
-                content.Append("");
+                content.AppendLine();
+                content.AppendLine();
                 content.Append("robot" + robotNumber);
                 content.Append(":");
                 foreach (Feature featureinfo in primarySysProductData.SelectedFeatures)
@@ -173,24 +173,24 @@ namespace OptionManager
                     if ((featureinfo.RobotNumber == robotNumber) && (primarySysProductData.RoboticsOptionObject.GetFeatureInformation(featureinfo.FeatureId).Classification == FeatureType.RobotFeature))
                         content.Append("\t" + primarySysProductData.RoboticsOptionObject.GetFeatureInformation(featureinfo.FeatureId).Name + ";");
                 }
-                content.Append("");
+                content.AppendLine();
             }
 
             foreach (SystemFileProductInfo dat in sysInputsData)
             {
                 if (dat.ProductType.ToString().ToLower(System.Globalization.CultureInfo.InvariantCulture) != "robotware")
                 {
-                    content.Append("");
-                    content.Append("");
+                    content.AppendLine();
+                    content.AppendLine();
                     content.Append(dat.ProductInfo.ProductIdentity.Name);
                     content.Append(":");
 
                     foreach (Feature Featureinfo in dat.SelectedFeatures)
                         content.Append("" + dat.RoboticsOptionObject.GetFeatureInformation(Featureinfo.FeatureId).Name + ";");
-                    content.Append("");
+                    content.AppendLine();
                 }
             }
-            content.Append("");
+            content.AppendLine();
 
             FileStream fs = new FileStream(primarySysProductData.SystemFilePath, FileMode.Create, FileAccess.Write);
             fs.SetLength(0);
@@ -311,7 +311,7 @@ namespace OptionManager
                 }
                 else
                 {
-                    datatowrite = Encoding.ASCII.GetBytes("");
+                    datatowrite = Encoding.ASCII.GetBytes(Environment.NewLine);
                     memWriter.Write(datatowrite, 0, datatowrite.Length);
 
                     foreach (
@@ -341,20 +341,20 @@ namespace OptionManager
                                                           featureinfo.FeatureId));
                                     }
 
-                                    datatowrite = Encoding.ASCII.GetBytes("");
+                                    datatowrite = Encoding.ASCII.GetBytes(Environment.NewLine);
                                     memWriter.Write(datatowrite, 0, datatowrite.Length);
 
                                     datatowrite = Encoding.ASCII.GetBytes("[" + featureaddinfo.Name + "]");
                                     memWriter.Write(datatowrite, 0, datatowrite.Length);
 
-                                    datatowrite = Encoding.ASCII.GetBytes("");
+                                    datatowrite = Encoding.ASCII.GetBytes(Environment.NewLine);
                                     memWriter.Write(datatowrite, 0, datatowrite.Length);
 
                                     foreach (FeatureData featureData in featureaddinfo.FeatureIdKeyData)
                                     {
                                         if (featureData.Key.Contains("##ROBOT_ID##"))
                                         {
-                                            datatowrite = Encoding.ASCII.GetBytes("");
+                                            datatowrite = Encoding.ASCII.GetBytes(Environment.NewLine);
                                             memWriter.Write(datatowrite, 0, datatowrite.Length);
 
                                             int ParamStartIndex = featureData.Key.IndexOf("##ROBOT_ID##", StringComparison.Ordinal) + "##ROBOT_ID##".Length;
@@ -367,7 +367,7 @@ namespace OptionManager
                                         }
                                         else if (featureData.Key.Contains("##T_ROB1##"))
                                         {
-                                            datatowrite = Encoding.ASCII.GetBytes("");
+                                            datatowrite = Encoding.ASCII.GetBytes(Environment.NewLine);
                                             memWriter.Write(datatowrite, 0, datatowrite.Length);
 
                                             int ParamStartIndex = featureData.Key.IndexOf("##T_ROB1##", StringComparison.Ordinal) + "##T_ROB1##".Length;
@@ -379,7 +379,7 @@ namespace OptionManager
                                         }
                                         else
                                         {
-                                            datatowrite = Encoding.ASCII.GetBytes("");
+                                            datatowrite = Encoding.ASCII.GetBytes(Environment.NewLine);
                                             memWriter.Write(datatowrite, 0, datatowrite.Length);
 
                                             datatowrite =

@@ -27,6 +27,7 @@ namespace OptionManager
 
         public static IXPathNavigable ReadXmlFile(MemoryStream file)
         {
+            file.Seek(0, SeekOrigin.Begin);
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.DtdProcessing = DtdProcessing.Parse;
             settings.XmlResolver = null;

@@ -835,7 +835,7 @@ public class RoboticsOption
 
             if (!IsAlreadyExclusiveFeatureSetted(feature.FeatureId, robotNumber))
             {
-                selectionDB[feature.RobotNumber].Add(feature);
+                selectionDB[robotNumber].Add(feature);
             }
         }
 
