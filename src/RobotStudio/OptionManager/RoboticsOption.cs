@@ -801,7 +801,7 @@ public class RoboticsOption
                     Feature conflictFeature = new Feature(conflictFeatureId, feature.RobotNumber);
                     removedConflictFeatures.Add(conflictFeature);
 
-                    RemoveFeature(conflictFeatureId, feature.RobotNumber);
+                    RemoveFeature(conflictFeatureId, GetFeatureInformation(conflictFeatureId).Classification == FeatureType.NonRobotFeature ? 0 : feature.RobotNumber);
                 }
             }
         }
