@@ -20,11 +20,6 @@ namespace OptionManager.Tests
             return option;
         }
 
-        private static string TempFile()
-        {
-            return Path.Combine(Path.GetTempPath(), "OptionManager.Tests." + Guid.NewGuid().ToString("N") + ".txt");
-        }
-
         [Fact]
         public void RobotPackagesAreThoseOfTheSelectedAndDefaultFeatures()
         {
@@ -61,7 +56,7 @@ namespace OptionManager.Tests
             RoboticsOption option = WithArcOnTwoRobots();
             SystemFileProductInfo robotWare = new SystemFileProductInfo(new SystemProductInfo { ProductInstallationPath = "rw", ProductIdentity = RobotWare },
                                                                         option.SelectedFeatures.ToList());
-            robotWare.SystemFilePath = TempFile();
+            robotWare.SystemFilePath = TestData.TempPath();
             robotWare.SystemName = "Cell1";
             robotWare.LicenseSerialNumber = "SN-42";
             robotWare.ProductType = "RobotWare";
@@ -83,7 +78,7 @@ namespace OptionManager.Tests
         public void SettingsFileHoldsTheSelectedFeaturesOfEachProduct()
         {
             RoboticsOption option = WithArcOnTwoRobots();
-            string path = TempFile();
+            string path = TestData.TempPath();
 
             FileGenerator.GenerateSettingsFile(new SettingsFileInputData(path, option.SelectedFeatures.ToList(), new[] { RobotWare }, option));
 
@@ -103,7 +98,7 @@ namespace OptionManager.Tests
         {
             RoboticsOption option = WithArcOnTwoRobots();
             KeyIdFileInputData input = new KeyIdFileInputData(new[] { new ProductSelectedOptionsInfo(option.SelectedFeatures.ToList(), RobotWare, null) });
-            input.KeyIdFilePath = TempFile();
+            input.KeyIdFilePath = TestData.TempPath();
             input.RoboticsOptionObject = option;
             input.UniversalRobotsInfo = new List<UniversalRobotInfo>();
             input.RobotsInfo = new List<HardwareInfo> { new HardwareInfo { RobotNumber = 1 } };
@@ -124,7 +119,7 @@ namespace OptionManager.Tests
         {
             RoboticsOption option = WithArcOnTwoRobots();
             KeyIdFileInputData input = new KeyIdFileInputData(new[] { new ProductSelectedOptionsInfo(new List<Feature> { new Feature("Dravevio.Arc", 1) }, RobotWare, null) });
-            input.KeyIdFilePath = TempFile();
+            input.KeyIdFilePath = TestData.TempPath();
             input.RoboticsOptionObject = option;
             input.UniversalRobotsInfo = new List<UniversalRobotInfo> { new UniversalRobotInfo { SelectedFeatures = new List<Feature> { new Feature("Dravevio.Base", 0) } } };
             input.RobotsInfo = new List<HardwareInfo> { new HardwareInfo { RobotNumber = 2, SubOptions = new List<string> { "Dravevio.Arc" } } };

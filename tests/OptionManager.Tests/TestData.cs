@@ -22,9 +22,14 @@ namespace OptionManager.Tests
             return new MemoryStream(Encoding.UTF8.GetBytes(xml));
         }
 
+        internal static string TempPath()
+        {
+            return Path.Combine(Path.GetTempPath(), "OptionManager.Tests." + Guid.NewGuid().ToString("N") + ".xml");
+        }
+
         internal static string WriteTemp(string content)
         {
-            string path = Path.Combine(Path.GetTempPath(), "OptionManager.Tests." + Guid.NewGuid().ToString("N") + ".xml");
+            string path = TempPath();
             File.WriteAllText(path, content);
             return path;
         }
