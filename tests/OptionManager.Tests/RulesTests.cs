@@ -40,6 +40,10 @@ namespace OptionManager.Tests
             Assert.Contains("Dravevio.Cam2", information.GetConflicts("Dravevio.Cam1").ConflictFeatures);
             Assert.DoesNotContain("Dravevio.Arc", information.GetConflicts("Dravevio.Cam1").ConflictFeatures);
 
+            RulesInformation named = RulesInformation.GetConstraintsInformation(TestData.Stream(TestData.Manifest("Dravevio.X", "X", "1.0", features +
+                "<Rules><Conflict Feature=\"Dravevio.Spot\"><And Feature=\"Dravevio.Cam*\" /><And Feature=\"Dravevio.Arc\" /></Conflict></Rules>")));
+            Assert.Contains("Dravevio.Cam1", named.GetConflicts("Dravevio.Arc").ConflictFeatures);
+
             OptionManagerException refused = Assert.Throws<OptionManagerException>(() => RulesInformation.GetConstraintsInformation(
                 TestData.Stream(TestData.Manifest("Dravevio.X", "X", "1.0", features + rules.Replace("Dravevio.Cam*\"><And", "Dravevio.*Cam\"><And")))));
             Assert.Contains("Dravevio.*Cam", refused.Message);

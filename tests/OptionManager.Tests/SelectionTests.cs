@@ -47,6 +47,31 @@ namespace OptionManager.Tests
         }
 
         [Fact]
+        public void NestedDependencySelectionsKeepTheirAlternativesApart()
+        {
+            string features = string.Concat("R A B D E F G H I J K L M N".Split(' ').Select(id => "<Feature Id=\"" + id + "\" Name=\"" + id + "\" />"));
+            string rules = "<Dependency Feature=\"R\"><Or Feature=\"A\" /></Dependency><Dependency Feature=\"A\"><Or Feature=\"B\" /></Dependency>" +
+                           "<Dependency Feature=\"B\"><And Feature=\"D\" /><Or Feature=\"N\" /><Or Feature=\"E\" /><Or Feature=\"F\" /></Dependency>" +
+                           "<Dependency Feature=\"D\"><Or Feature=\"J\" /><Or Feature=\"K\" /></Dependency>" +
+                           "<Dependency Feature=\"E\"><And Feature=\"G\" /><Or Feature=\"L\" /><Or Feature=\"M\" /></Dependency>" +
+                           "<Dependency Feature=\"F\"><Or Feature=\"H\" /><Or Feature=\"I\" /></Dependency>" +
+                           "<Conflict><And Feature=\"E\" /><And Feature=\"F\" /><And Feature=\"N\" /></Conflict><Conflict><And Feature=\"H\" /><And Feature=\"I\" /></Conflict>" +
+                           "<Conflict><And Feature=\"J\" /><And Feature=\"K\" /></Conflict><Conflict><And Feature=\"L\" /><And Feature=\"M\" /></Conflict>";
+            RoboticsOption option = new RoboticsOption();
+            option.AddProduct(TestData.Stream(TestData.Manifest("Dravevio.X", "X", "1.0", "<Features>" + features + "</Features><Rules>" + rules + "</Rules>")));
+
+            List<string> selections = option.SetFeature(new Feature("R", 0)).DependencySelections
+                .Select(selection => string.Concat(selection.Selection.Select(feature => feature.FeatureId))).ToList();
+
+            foreach (string excluding in new[] { "EF", "EN", "FN", "HI", "JK", "LM" })
+            {
+                Assert.DoesNotContain(selections, selection => selection.Contains(excluding[0]) && selection.Contains(excluding[1]));
+            }
+            Assert.All(selections.Where(selection => selection.IndexOfAny(new[] { 'H', 'I' }) >= 0), selection => Assert.Contains('F', selection));
+            Assert.All(selections.Where(selection => selection.IndexOfAny(new[] { 'L', 'M' }) >= 0), selection => Assert.Contains('E', selection));
+        }
+
+        [Fact]
         public void RobotFeatureNeedsARobotNumberAndRespectsMaximumUsage()
         {
             RoboticsOption option = TestData.WithManifest();
@@ -57,6 +82,10 @@ namespace OptionManager.Tests
             option.SetFeature(new Feature("Dravevio.Arc", 2));
             Assert.Equal(SelectionStatus.MaximumUsageReached, option.SetFeature(new Feature("Dravevio.Arc", 3)).Status);
             Assert.Equal(SelectionStatus.MaximumUsageReached, option.SelectFeature(new Feature("Dravevio.Arc", 3)).Status);
+
+            DependencySelection thirdRobot = new DependencySelection(new Stack<Feature>(new[] { new Feature("Dravevio.Base", 0), new Feature("Dravevio.Arc", 3) }));
+            Assert.Throws<OptionManagerException>(() => option.SetFeature(thirdRobot));
+            Assert.DoesNotContain(new Feature("Dravevio.Arc", 3), option.SelectedFeatures);
         }
 
         [Fact]
@@ -102,6 +131,11 @@ namespace OptionManager.Tests
 
             option.UnSetFeature(dependents);
             Assert.Empty(option.SelectedFeatures);
+
+            RoboticsOption internalFeatures = new RoboticsOption();
+            internalFeatures.AddProduct(TestData.Stream(TestData.Manifest("Dravevio.X", "X", "1.0", "<Features><Feature Id=\"IntA\" Name=\"A\" /></Features>")));
+            internalFeatures.SetFeature(new Feature("IntA", 0));
+            Assert.Equal(new[] { new Feature("IntA", 0) }, internalFeatures.UnSetFeature(new Feature("IntA", 0)));
         }
 
         [Fact]

@@ -152,7 +152,7 @@ namespace OptionManager
                 List<Queue<string>> _l = GetAndCombinations(option, _D, robotNumber);
                 foreach (Queue<string> item in _l)
                 {
-                    Stack<Feature> _s = features;
+                    Stack<Feature> _s = new Stack<Feature>(features.Reverse());
                     _s.Pop();
 
                     foreach (string n in item)
@@ -176,7 +176,7 @@ namespace OptionManager
                     Dependency orD = option.GetDependency(item, robotNumber);
                     if (orD == null)
                     {
-                        Stack<Feature> _s = features;
+                        Stack<Feature> _s = new Stack<Feature>(features.Reverse());
                         _s.Push(CreateFeature(option, item, robotNumber));
                         DependencySelection d3 = new DependencySelection(_s);
                         if (option.HasLicense(d3))
@@ -191,7 +191,7 @@ namespace OptionManager
                             List<Queue<string>> _l = GetAndCombinations(option, orD, robotNumber);
                             foreach (Queue<string> queue in _l)
                             {
-                                Stack<Feature> _s = features;
+                                Stack<Feature> _s = new Stack<Feature>(features.Reverse());
 
                                 foreach (string n in queue)
                                 {
@@ -215,7 +215,8 @@ namespace OptionManager
                             }
                             for (int j = 0; j < _l.Count; j++)
                             {
-                                Stack<Feature> _s = features;
+                                Stack<Feature> _s = new Stack<Feature>(features.Reverse());
+                                _s.Push(CreateFeature(option, item, robotNumber));
                                 _s.Push(_l[j]);
                                 DependencySelection d2 = new DependencySelection(_s);
                                 if (option.HasLicense(d2))

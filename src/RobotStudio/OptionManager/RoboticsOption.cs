@@ -827,7 +827,7 @@ public class RoboticsOption
                     throw new OptionManagerException("Feature " + featureInfo.Name + " has no free license instance");
                 }
 
-                if (IsMaximumUsageExceeded(feature.FeatureId, featureInfo.MaximumUsage.Value))
+                if (!IsAlreadyExclusiveFeatureSetted(feature.FeatureId, robotNumber) && IsMaximumUsageReached(feature.FeatureId, featureInfo.MaximumUsage.Value))
                 {
                     throw new OptionManagerException("Feature " + featureInfo.Name + " exceeds its maximum usage");
                 }
@@ -1138,6 +1138,11 @@ public class RoboticsOption
             }
 
             Dependency dependency = GetDependentFeatureList(featureList.FeatureId, featureList.RobotNumber);
+
+            if (dependency == null)
+            {
+                continue;
+            }
 
             foreach (string name in dependency.DependencyAndFeatures)
             {

@@ -394,7 +394,7 @@ namespace OptionManager
                     {
                         if (objConflictX.FeatureId.ToLower(CultureInfo.InvariantCulture) != Strings.EDA_qLower)
                         {
-                            break;
+                            continue;
                         }
                         String[] wildcardedFullFeatureName = strValue.Split(Strings.star[0]); // Fully qualified with '*'.
                         if (!featureId.Contains(wildcardedFullFeatureName[0]))
