@@ -1,227 +1,224 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Xml.Schema;
 
 namespace OptionManager
 {
     internal static class SelectionHelper
     {
-        internal static SelectionItems GetDependencySelections(RoboticsOption option, Dependency ID, int RNr)
+        internal static SelectionItems GetDependencySelections(RoboticsOption option, Dependency dependency, int robotNumber)
         {
-            SelectionItems SI = new SelectionItems();
-            SelectionItems w = SI;
-            w.Status = SelectionStatus.All;
-            if (ID.DependencyAndFeatures.Count != 0)
+            SelectionItems items = new SelectionItems();
+            items.Status = SelectionStatus.All;
+            if (dependency.DependencyAndFeatures.Count != 0)
             {
-                List<Queue<string>> q = GetAndCombinations(option, ID, RNr);
-                foreach (Queue<string> item in q)
+                List<Queue<string>> combinations = GetAndCombinations(option, dependency, robotNumber);
+                foreach (Queue<string> item in combinations)
                 {
                     Stack<Feature> stack = new Stack<Feature>();
-                    foreach (string n in item)
+                    foreach (string featureId in item)
                     {
-                        stack.Push(CreateFeature(option, n, RNr));
+                        stack.Push(CreateFeature(option, featureId, robotNumber));
                     }
 
-                    DependencySelection DS = new DependencySelection(stack);
-                    if (option.HasLicense(DS))
-                        SI.DependencySelections.Add(DS);
+                    DependencySelection dependencySelection = new DependencySelection(stack);
+                    if (option.HasLicense(dependencySelection))
+                        items.DependencySelections.Add(dependencySelection);
                 }
             }
 
             List<DependencySelection> selections = new List<DependencySelection>();
-            foreach (DependencySelection item in SI.DependencySelections)
+            foreach (DependencySelection item in items.DependencySelections)
             {
                 selections.Add(item);
             }
-            SI.DependencySelections.Clear();
+            items.DependencySelections.Clear();
 
             if (selections.Count != 0)
             {
                 foreach (DependencySelection item in selections)
                 {
-                    string _S = "";
-                    Stack<string> _S2 = new Stack<string>();
-                    foreach (Feature f in item.Selection)
+                    string firstFeatureId = "";
+                    Stack<string> previous = new Stack<string>();
+                    foreach (Feature feature in item.Selection)
                     {
-                        if (string.IsNullOrEmpty(_S))
+                        if (string.IsNullOrEmpty(firstFeatureId))
                         {
-                            _S = f.FeatureId;
+                            firstFeatureId = feature.FeatureId;
                         }
                         else
                         {
-                            _S2.Push(f.FeatureId);
+                            previous.Push(feature.FeatureId);
                         }
                     }
-                    AddSelections(_S, option, _S2, RNr, ref SI);
+                    AddSelections(firstFeatureId, option, previous, robotNumber, ref items);
                 }
             }
 
-            if (ID.DependencyORFeatures.Count != 0)
+            if (dependency.DependencyORFeatures.Count != 0)
             {
-                foreach (string item in ID.DependencyORFeatures)
+                foreach (string item in dependency.DependencyORFeatures)
                 {
-                    Stack<string> _S2 = new Stack<string>();
-                    _S2.Push(ID.FeatureId);
-                    AddSelections(item, option, _S2, RNr, ref SI);
+                    Stack<string> previous = new Stack<string>();
+                    previous.Push(dependency.FeatureId);
+                    AddSelections(item, option, previous, robotNumber, ref items);
                 }
             }
-            return SI;
+            return items;
         }
 
-        private static void AddSelections(string id, RoboticsOption option, Stack<string> previous, int Instnc, ref SelectionItems items)
+        private static void AddSelections(string id, RoboticsOption option, Stack<string> previous, int robotNumber, ref SelectionItems items)
         {
-            Dependency iD = option.GetDependency(id, Instnc);
-            if (iD == null)
+            Dependency dependency = option.GetDependency(id, robotNumber);
+            if (dependency == null)
             {
-                Stack<Feature> s = new Stack<Feature>();
-                foreach (string n in previous)
+                Stack<Feature> stack = new Stack<Feature>();
+                foreach (string featureId in previous)
                 {
-                    s.Push(CreateFeature(option, n, Instnc));
+                    stack.Push(CreateFeature(option, featureId, robotNumber));
                 }
-                s.Push(CreateFeature(option, id, Instnc));
+                stack.Push(CreateFeature(option, id, robotNumber));
 
-                DependencySelection DS3 = new DependencySelection(s);
-                if (option.HasLicense(DS3))
-                    items.DependencySelections.Add(DS3);
+                DependencySelection dependencySelection = new DependencySelection(stack);
+                if (option.HasLicense(dependencySelection))
+                    items.DependencySelections.Add(dependencySelection);
                 return;
             }
 
-            if (iD.DependencyAndFeatures.Count != 0)
+            if (dependency.DependencyAndFeatures.Count != 0)
             {
-                List<Queue<string>> q = GetAndCombinations(option, iD, Instnc);
+                List<Queue<string>> combinations = GetAndCombinations(option, dependency, robotNumber);
 
-                foreach (Queue<string> item in q)
+                foreach (Queue<string> item in combinations)
                 {
-                    Stack<Feature> s = new Stack<Feature>();
-                    foreach (string n in previous)
+                    Stack<Feature> stack = new Stack<Feature>();
+                    foreach (string featureId in previous)
                     {
-                        s.Push(CreateFeature(option, n, Instnc));
+                        stack.Push(CreateFeature(option, featureId, robotNumber));
                     }
 
-                    foreach (string m in item)
+                    foreach (string featureId in item)
                     {
-                        s.Push(CreateFeature(option, m, Instnc));
+                        stack.Push(CreateFeature(option, featureId, robotNumber));
                     }
 
-                    DependencySelection DS3 = new DependencySelection(s);
-                    if (option.HasLicense(DS3))
-                        items.DependencySelections.Add(DS3);
+                    DependencySelection dependencySelection = new DependencySelection(stack);
+                    if (option.HasLicense(dependencySelection))
+                        items.DependencySelections.Add(dependencySelection);
                 }
             }
-            if (iD.DependencyORFeatures.Count > 0)
+            if (dependency.DependencyORFeatures.Count > 0)
             {
-                List<Feature> orL = new List<Feature>();
-                foreach (string item in iD.DependencyORFeatures)
+                List<Feature> orFeatures = new List<Feature>();
+                foreach (string item in dependency.DependencyORFeatures)
                 {
-                    orL.Add(CreateFeature(option, item, Instnc));
+                    orFeatures.Add(CreateFeature(option, item, robotNumber));
                 }
 
-                for (int i = 0; i < orL.Count; i++)
+                for (int i = 0; i < orFeatures.Count; i++)
                 {
-                    Stack<Feature> _s = new Stack<Feature>();
-                    foreach (string n in previous)
+                    Stack<Feature> stack = new Stack<Feature>();
+                    foreach (string featureId in previous)
                     {
-                        _s.Push(CreateFeature(option, n, Instnc));
+                        stack.Push(CreateFeature(option, featureId, robotNumber));
                     }
 
-                    _s.Push(CreateFeature(option, iD.FeatureId, Instnc));
-                    _s.Push(orL[i]);
+                    stack.Push(CreateFeature(option, dependency.FeatureId, robotNumber));
+                    stack.Push(orFeatures[i]);
 
-                    AddFollowingSelections(ref items, option, _s, Instnc);
+                    AddFollowingSelections(ref items, option, stack, robotNumber);
                 }
             }
         }
 
         private static void AddFollowingSelections(ref SelectionItems items, RoboticsOption option, Stack<Feature> features, int robotNumber)
         {
-            Dependency _D = option.GetDependency(features.Peek().FeatureId, robotNumber);
-            if (_D == null)
+            Dependency dependency = option.GetDependency(features.Peek().FeatureId, robotNumber);
+            if (dependency == null)
             {
-                DependencySelection d1 = new DependencySelection(features);
-                if (option.HasLicense(d1))
+                DependencySelection dependencySelection = new DependencySelection(features);
+                if (option.HasLicense(dependencySelection))
                 {
-                    items.DependencySelections.Add(d1);
+                    items.DependencySelections.Add(dependencySelection);
                 }
                 return;
             }
 
-            if (_D.DependencyAndFeatures.Count != 0)
+            if (dependency.DependencyAndFeatures.Count != 0)
             {
-                List<Queue<string>> _l = GetAndCombinations(option, _D, robotNumber);
-                foreach (Queue<string> item in _l)
+                List<Queue<string>> combinations = GetAndCombinations(option, dependency, robotNumber);
+                foreach (Queue<string> item in combinations)
                 {
-                    Stack<Feature> _s = new Stack<Feature>(features.Reverse());
-                    _s.Pop();
+                    Stack<Feature> stack = new Stack<Feature>(features.Reverse());
+                    stack.Pop();
 
-                    foreach (string n in item)
+                    foreach (string featureId in item)
                     {
-                        _s.Push(CreateFeature(option, n, robotNumber));
+                        stack.Push(CreateFeature(option, featureId, robotNumber));
                     }
 
-                    DependencySelection d2 = new DependencySelection(_s);
+                    DependencySelection dependencySelection = new DependencySelection(stack);
 
-                    if (option.HasLicense(d2))
+                    if (option.HasLicense(dependencySelection))
                     {
-                        items.DependencySelections.Add(d2);
+                        items.DependencySelections.Add(dependencySelection);
                     }
                 }
             }
 
-            if (_D.DependencyORFeatures.Count != 0)
+            if (dependency.DependencyORFeatures.Count != 0)
             {
-                foreach (string item in _D.DependencyORFeatures)
+                foreach (string item in dependency.DependencyORFeatures)
                 {
-                    Dependency orD = option.GetDependency(item, robotNumber);
-                    if (orD == null)
+                    Dependency orDependency = option.GetDependency(item, robotNumber);
+                    if (orDependency == null)
                     {
-                        Stack<Feature> _s = new Stack<Feature>(features.Reverse());
-                        _s.Push(CreateFeature(option, item, robotNumber));
-                        DependencySelection d3 = new DependencySelection(_s);
-                        if (option.HasLicense(d3))
+                        Stack<Feature> stack = new Stack<Feature>(features.Reverse());
+                        stack.Push(CreateFeature(option, item, robotNumber));
+                        DependencySelection dependencySelection = new DependencySelection(stack);
+                        if (option.HasLicense(dependencySelection))
                         {
-                            items.DependencySelections.Add(d3);
+                            items.DependencySelections.Add(dependencySelection);
                         }
                     }
                     else
                     {
-                        if (orD.DependencyAndFeatures.Count != 0)
+                        if (orDependency.DependencyAndFeatures.Count != 0)
                         {
-                            List<Queue<string>> _l = GetAndCombinations(option, orD, robotNumber);
-                            foreach (Queue<string> queue in _l)
+                            List<Queue<string>> combinations = GetAndCombinations(option, orDependency, robotNumber);
+                            foreach (Queue<string> queue in combinations)
                             {
-                                Stack<Feature> _s = new Stack<Feature>(features.Reverse());
+                                Stack<Feature> stack = new Stack<Feature>(features.Reverse());
 
-                                foreach (string n in queue)
+                                foreach (string featureId in queue)
                                 {
-                                    _s.Push(CreateFeature(option, n, robotNumber));
+                                    stack.Push(CreateFeature(option, featureId, robotNumber));
                                 }
 
-                                DependencySelection d2 = new DependencySelection(_s);
-                                if (option.HasLicense(d2))
+                                DependencySelection dependencySelection = new DependencySelection(stack);
+                                if (option.HasLicense(dependencySelection))
                                 {
-                                    items.DependencySelections.Add(d2);
+                                    items.DependencySelections.Add(dependencySelection);
                                 }
                             }
                         }
 
-                        if (orD.DependencyORFeatures.Count != 0)
+                        if (orDependency.DependencyORFeatures.Count != 0)
                         {
-                            List<Feature> _l = new List<Feature>();
-                            foreach (string orItem in orD.DependencyORFeatures)
+                            List<Feature> orFeatures = new List<Feature>();
+                            foreach (string orItem in orDependency.DependencyORFeatures)
                             {
-                                _l.Add(CreateFeature(option, orItem, robotNumber));
+                                orFeatures.Add(CreateFeature(option, orItem, robotNumber));
                             }
-                            for (int j = 0; j < _l.Count; j++)
+                            for (int j = 0; j < orFeatures.Count; j++)
                             {
-                                Stack<Feature> _s = new Stack<Feature>(features.Reverse());
-                                _s.Push(CreateFeature(option, item, robotNumber));
-                                _s.Push(_l[j]);
-                                DependencySelection d2 = new DependencySelection(_s);
-                                if (option.HasLicense(d2))
+                                Stack<Feature> stack = new Stack<Feature>(features.Reverse());
+                                stack.Push(CreateFeature(option, item, robotNumber));
+                                stack.Push(orFeatures[j]);
+                                DependencySelection dependencySelection = new DependencySelection(stack);
+                                if (option.HasLicense(dependencySelection))
                                 {
-                                    items.DependencySelections.Add(d2);
+                                    items.DependencySelections.Add(dependencySelection);
                                 }
                             }
                         }
@@ -230,168 +227,168 @@ namespace OptionManager
             }
         }
 
-        internal static Feature CreateFeature(RoboticsOption option, string value, int robotNumber)
+        internal static Feature CreateFeature(RoboticsOption option, string featureId, int robotNumber)
         {
-            if (option.GetFeatureInformation(value).Classification == FeatureType.ControlledByCPC_FeatureOnly)
-                return new Feature(value, 0);
+            if (option.GetFeatureInformation(featureId).Classification == FeatureType.ControlledByCPC_FeatureOnly)
+                return new Feature(featureId, 0);
 
-            Feature f = null;
+            Feature selectedFeature = null;
             if (robotNumber == 0)
             {
-                f = option.SelectedFeatures.FirstOrDefault(feature => feature.FeatureId.ToLower(System.Globalization.CultureInfo.InvariantCulture) == value.ToLower(System.Globalization.CultureInfo.InvariantCulture));
+                selectedFeature = option.SelectedFeatures.FirstOrDefault(feature => feature.FeatureId.ToLower(System.Globalization.CultureInfo.InvariantCulture) == featureId.ToLower(System.Globalization.CultureInfo.InvariantCulture));
             }
             else
             {
-                return new Feature(value, robotNumber);
+                return new Feature(featureId, robotNumber);
             }
 
-            if (f != null)
+            if (selectedFeature != null)
             {
-                return new Feature(value, f.RobotNumber);
+                return new Feature(featureId, selectedFeature.RobotNumber);
             }
             else
             {
-                return new Feature(value, 1);
+                return new Feature(featureId, 1);
             }
         }
         private static List<Queue<string>> GetAndCombinations(RoboticsOption option, Dependency dependency, int robotNumber)
         {
-            List<Queue<string>> List3 = new List<Queue<string>>();
-            List<Queue<string>> List, List2, List4;
-            bool orCheck, otherID, otherAND, orAND;
-            Queue<string> u = new Queue<string>();
-            u.Enqueue(dependency.FeatureId);
-            orCheck = false;
-            otherID = false;
-            otherAND = false;
-            orAND = false;
-            List = new List<Queue<string>>();
-            List2 = new List<Queue<string>>();
-            List4 = new List<Queue<string>>();
+            List<Queue<string>> combinations = new List<Queue<string>>();
+            List<Queue<string>> innerCombinations, nestedCombinations, itemCombinations;
+            bool hasOr, hasNestedOr, hasInnerOr, hasItemOr;
+            Queue<string> queue = new Queue<string>();
+            queue.Enqueue(dependency.FeatureId);
+            hasOr = false;
+            hasNestedOr = false;
+            hasInnerOr = false;
+            hasItemOr = false;
+            innerCombinations = new List<Queue<string>>();
+            nestedCombinations = new List<Queue<string>>();
+            itemCombinations = new List<Queue<string>>();
             foreach (string item in dependency.DependencyAndFeatures)
             {
-                u.Enqueue(item);
-                Dependency cow = option.GetDependency(item, robotNumber);
-                if (cow != null)
+                queue.Enqueue(item);
+                Dependency itemDependency = option.GetDependency(item, robotNumber);
+                if (itemDependency != null)
                 {
-                    foreach (string ayi in cow.DependencyAndFeatures)
+                    foreach (string nestedItem in itemDependency.DependencyAndFeatures)
                     {
-                        u.Enqueue(ayi);
-                        Dependency devekusu = option.GetDependency(ayi, robotNumber);
-                        if (devekusu != null)
+                        queue.Enqueue(nestedItem);
+                        Dependency nestedDependency = option.GetDependency(nestedItem, robotNumber);
+                        if (nestedDependency != null)
                         {
-                            foreach (string leopar in devekusu.DependencyAndFeatures)
+                            foreach (string innerFeature in nestedDependency.DependencyAndFeatures)
                             {
-                                u.Enqueue(leopar);
-                                Dependency inner = option.GetDependency(leopar, robotNumber);
+                                queue.Enqueue(innerFeature);
+                                Dependency inner = option.GetDependency(innerFeature, robotNumber);
                                 if (inner != null)
                                 {
                                     foreach (string innerItem in inner.DependencyAndFeatures)
                                     {
-                                        u.Enqueue(innerItem);
+                                        queue.Enqueue(innerItem);
                                     }
                                     if (inner.DependencyORFeatures.Count > 0)
                                     {
-                                        otherAND = true;
-                                        List = GetOrCombinations(option, inner, u);
+                                        hasInnerOr = true;
+                                        innerCombinations = GetOrCombinations(option, inner, queue);
                                     }
                                 }
                             }
-                            if (devekusu.DependencyORFeatures.Count > 0)
+                            if (nestedDependency.DependencyORFeatures.Count > 0)
                             {
-                                if (otherAND)
+                                if (hasInnerOr)
                                 {
-                                    otherID = true;
-                                    foreach (Queue<string> item2 in List)
+                                    hasNestedOr = true;
+                                    foreach (Queue<string> combination in innerCombinations)
                                     {
-                                        List2.AddRange(GetOrCombinations(option, devekusu, item2));
+                                        nestedCombinations.AddRange(GetOrCombinations(option, nestedDependency, combination));
                                     }
                                 }
                                 else
                                 {
-                                    otherID = true;
-                                    List2 = GetOrCombinations(option, devekusu, u);
+                                    hasNestedOr = true;
+                                    nestedCombinations = GetOrCombinations(option, nestedDependency, queue);
                                 }
                             }
                         }
                     }
-                    if (cow.DependencyORFeatures.Count > 0)
+                    if (itemDependency.DependencyORFeatures.Count > 0)
                     {
-                        if (otherID)
+                        if (hasNestedOr)
                         {
-                            orAND = true;
-                            foreach (Queue<string> item2 in List2)
+                            hasItemOr = true;
+                            foreach (Queue<string> combination in nestedCombinations)
                             {
-                                List4.AddRange(GetOrCombinations(option, cow, item2));
+                                itemCombinations.AddRange(GetOrCombinations(option, itemDependency, combination));
                             }
                         }
                         else
                         {
-                            orAND = true;
-                            List4 = GetOrCombinations(option, cow, u);
+                            hasItemOr = true;
+                            itemCombinations = GetOrCombinations(option, itemDependency, queue);
                         }
                     }
                 }
             }
             if (dependency.DependencyORFeatures.Count > 0)
             {
-                if (orAND)
+                if (hasItemOr)
                 {
-                    orCheck = true;
-                    foreach (Queue<string> item in List4)
+                    hasOr = true;
+                    foreach (Queue<string> item in itemCombinations)
                     {
-                        List3.AddRange(GetOrCombinations(option, dependency, item));
+                        combinations.AddRange(GetOrCombinations(option, dependency, item));
                     }
                 }
                 else
                 {
-                    orCheck = true;
-                    List3 = GetOrCombinations(option, dependency, u);
+                    hasOr = true;
+                    combinations = GetOrCombinations(option, dependency, queue);
                 }
             }
-            if (!orCheck && !otherID && !otherAND && !orAND)
+            if (!hasOr && !hasNestedOr && !hasInnerOr && !hasItemOr)
             {
-                List3.Add(u);
+                combinations.Add(queue);
             }
-            else if (orCheck)
+            else if (hasOr)
             {
-                if (u.Count() != 0)
+                if (queue.Count() != 0)
                 {
-                    List3.Add(u);
+                    combinations.Add(queue);
                 }
             }
-            else if (orAND)
+            else if (hasItemOr)
             {
-                if (u.Count() != 0)
+                if (queue.Count() != 0)
                 {
-                    List3.Add(u);
+                    combinations.Add(queue);
                 }
-                List3.AddRange(List4);
+                combinations.AddRange(itemCombinations);
             }
-            else if (otherID)
+            else if (hasNestedOr)
             {
-                if (u.Count() != 0)
+                if (queue.Count() != 0)
                 {
-                    List3.Add(u);
+                    combinations.Add(queue);
                 }
-                List3.AddRange(List2);
+                combinations.AddRange(nestedCombinations);
             }
-            else if (otherAND)
+            else if (hasInnerOr)
             {
-                if (u.Count() != 0)
+                if (queue.Count() != 0)
                 {
-                    List3.Add(u);
+                    combinations.Add(queue);
                 }
-                List3.AddRange(List);
+                combinations.AddRange(innerCombinations);
             }
-            return List3;
+            return combinations;
         }
         private static List<Queue<string>> GetOrCombinations(RoboticsOption option, Dependency dependency, Queue<string> queue)
         {
             Queue<string> candidate;
             bool conflict;
 
-            List<Queue<string>> l = new List<Queue<string>>();
+            List<Queue<string>> combinations = new List<Queue<string>>();
 
             for (int i = 0; i < dependency.DependencyORFeatures.Count; i++)
             {
@@ -399,9 +396,9 @@ namespace OptionManager
 
                 conflict = false;
 
-                foreach (string s in option.GetAllConflictFeatures(dependency.DependencyORFeatures[i]))
+                foreach (string conflictFeature in option.GetAllConflictFeatures(dependency.DependencyORFeatures[i]))
                 {
-                    if (candidate.Contains(s))
+                    if (candidate.Contains(conflictFeature))
                     {
                         conflict = true;
                         break;
@@ -414,43 +411,43 @@ namespace OptionManager
                 candidate.Enqueue(dependency.DependencyORFeatures[i]);
 
                 if (option.HasLicense(candidate))
-                    l.Add(candidate);
+                    combinations.Add(candidate);
             }
 
-            return l;
+            return combinations;
         }
 
-        internal static void GetDependentFeatureIds(string feature, RoboticsOption option, List<string> featureList, int id)
+        internal static void GetDependentFeatureIds(string feature, RoboticsOption option, List<string> featureList, int robotNumber)
         {
             featureList.Add(feature);
-            List<string> L = GetDependentFeatures(feature, option, id);
-            if (L.Count != 0)
+            List<string> dependentFeatures = GetDependentFeatures(feature, option, robotNumber);
+            if (dependentFeatures.Count != 0)
             {
-                foreach (string item in L)
+                foreach (string item in dependentFeatures)
                 {
                     featureList.Add(item);
-                    List<string> L2 = GetDependentFeatures(item, option, id);
-                    if (L2.Count != 0)
+                    List<string> secondDependentFeatures = GetDependentFeatures(item, option, robotNumber);
+                    if (secondDependentFeatures.Count != 0)
                     {
-                        foreach (string item2 in L2)
+                        foreach (string item2 in secondDependentFeatures)
                         {
                             featureList.Add(item2);
-                            List<string> L3 = GetDependentFeatures(item2, option, id);
-                            if (L3.Count != 0)
+                            List<string> thirdDependentFeatures = GetDependentFeatures(item2, option, robotNumber);
+                            if (thirdDependentFeatures.Count != 0)
                             {
-                                foreach (string item3 in L3)
+                                foreach (string item3 in thirdDependentFeatures)
                                 {
                                     featureList.Add(item3);
-                                    List<string> L4 = GetDependentFeatures(item3, option, id);
-                                    if (L4.Count != 0)
+                                    List<string> fourthDependentFeatures = GetDependentFeatures(item3, option, robotNumber);
+                                    if (fourthDependentFeatures.Count != 0)
                                     {
-                                        foreach (string item4 in L4)
+                                        foreach (string item4 in fourthDependentFeatures)
                                         {
                                             featureList.Add(item4);
-                                            List<string> L5 = GetDependentFeatures(item4, option, id);
-                                            if (L5.Count != 0)
+                                            List<string> fifthDependentFeatures = GetDependentFeatures(item4, option, robotNumber);
+                                            if (fifthDependentFeatures.Count != 0)
                                             {
-                                                featureList.AddRange(L5);
+                                                featureList.AddRange(fifthDependentFeatures);
                                             }
                                         }
                                     }
@@ -461,27 +458,27 @@ namespace OptionManager
                 }
             }
         }
-        private static List<string> GetDependentFeatures(string featureId, RoboticsOption option, int RNr)
+        private static List<string> GetDependentFeatures(string featureId, RoboticsOption option, int robotNumber)
         {
             List<string> result = new List<string>();
             foreach (ProductManifestReader reader in option.productsInfoDB)
             {
                 foreach (Dependency dependency in reader.RulesInfo.dependenciesDB)
                 {
-                    FeatureInformation FId = option.GetFeatureInformation(dependency.FeatureId);
+                    FeatureInformation featureInformation = option.GetFeatureInformation(dependency.FeatureId);
 
                     if (dependency.DependencyAndFeatures.Contains(featureId))
                     {
                         if (!result.Contains(dependency.FeatureId))
                         {
-                            if (FId.Classification == FeatureType.ControlledByCPC_FeatureOnly)
+                            if (featureInformation.Classification == FeatureType.ControlledByCPC_FeatureOnly)
                             {
                                 if (option.isFeatureAlreadySetted(dependency.FeatureId, 0))
                                     result.Add(dependency.FeatureId);
                             }
                             else
                             {
-                                if (option.isFeatureAlreadySetted(dependency.FeatureId, RNr))
+                                if (option.isFeatureAlreadySetted(dependency.FeatureId, robotNumber))
                                     result.Add(dependency.FeatureId);
                             }
                         }
@@ -491,14 +488,14 @@ namespace OptionManager
                     {
                         if (!result.Contains(dependency.FeatureId))
                         {
-                            if (FId.Classification == FeatureType.ControlledByCPC_FeatureOnly)
+                            if (featureInformation.Classification == FeatureType.ControlledByCPC_FeatureOnly)
                             {
                                 if (option.isFeatureAlreadySetted(dependency.FeatureId, 0))
                                     result.Add(dependency.FeatureId);
                             }
                             else
                             {
-                                if (option.isFeatureAlreadySetted(dependency.FeatureId, RNr))
+                                if (option.isFeatureAlreadySetted(dependency.FeatureId, robotNumber))
                                     result.Add(dependency.FeatureId);
                             }
                         }
@@ -509,48 +506,43 @@ namespace OptionManager
 
             return result;
         }
-        internal static Dependency GetFeatureDependency(string wsp, RoboticsOption option, int RNr)
+        internal static Dependency GetFeatureDependency(string featureId, RoboticsOption option, int robotNumber)
         {
-            Dependency _D2 = null;
-
-            foreach (ProductManifestReader xMD in option.productsInfoDB)
+            foreach (ProductManifestReader reader in option.productsInfoDB)
             {
-                foreach (Dependency _D in xMD.RulesInfo.dependenciesDB)
+                foreach (Dependency dependency in reader.RulesInfo.dependenciesDB)
                 {
-                    FeatureInformation fi = option.GetFeatureInformation(_D.FeatureId);
+                    option.GetFeatureInformation(dependency.FeatureId);
 
-                    if (_D.FeatureId == wsp)
+                    if (dependency.FeatureId == featureId)
                     {
-                        _D2 = _D;
-                        return _D2;
+                        return dependency;
                     }
 
-                    if (_D.DependencyAndFeatures.Count > 0)
+                    if (dependency.DependencyAndFeatures.Count > 0)
                     {
-                        foreach (string item in _D.DependencyAndFeatures)
+                        foreach (string item in dependency.DependencyAndFeatures)
                         {
-                            if (item == wsp)
+                            if (item == featureId)
                             {
-                                _D2 = _D;
-                                return _D2;
+                                return dependency;
                             }
                         }
                     }
-                    if (_D.DependencyORFeatures.Count > 0)
+                    if (dependency.DependencyORFeatures.Count > 0)
                     {
-                        foreach (string item in _D.DependencyORFeatures)
+                        foreach (string item in dependency.DependencyORFeatures)
                         {
-                            if (item == wsp)
+                            if (item == featureId)
                             {
-                                _D2 = _D;
-                                return _D2;
+                                return dependency;
                             }
                         }
                     }
                 }
             }
 
-            return _D2;
+            return null;
         }
     }
 }
