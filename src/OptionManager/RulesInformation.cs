@@ -178,7 +178,7 @@ namespace OptionManager
                     String Id = navItem.GetAttribute(Strings.AttribConflictFeature, "");
                     if (String.IsNullOrEmpty(Id))
                     {
-                        conflictList.FeatureId = Strings.EDA_q;
+                        conflictList.FeatureId = Strings.ConflictGroupId;
                     }
                     else
                     {
@@ -187,16 +187,16 @@ namespace OptionManager
                     XPathNodeIterator xPNIOptions = navItem.Select(Strings.AndXPath);
                     foreach (XPathNavigator xPNNavItemOption in xPNIOptions)
                     {
-                        String a = xPNNavItemOption.GetAttribute(Strings.AttribFeature, "");
-                        if (a.Contains(Strings.star))
+                        String conflictFeatureId = xPNNavItemOption.GetAttribute(Strings.AttribFeature, "");
+                        if (conflictFeatureId.Contains(Strings.star))
                         {
-                            int aLength = a.Length;
-                            if (a.Substring(aLength - 1) != Strings.star)
+                            int idLength = conflictFeatureId.Length;
+                            if (conflictFeatureId.Substring(idLength - 1) != Strings.star)
                             {
-                                throw new OptionManagerException(Strings.FeatureFormatError + a);
+                                throw new OptionManagerException(Strings.FeatureFormatError + conflictFeatureId);
                             }
 
-                            String[] wildcardedFullFeatureName = a.Split(Strings.star[0]); // Fully qualified with '*'.
+                            String[] wildcardedFullFeatureName = conflictFeatureId.Split(Strings.star[0]); // Fully qualified with '*'.
 
                             foreach (var featurename in rulesInformation.enumFeatures)
                             {
@@ -207,15 +207,15 @@ namespace OptionManager
                                         conflictList.ConflictFeatures.Add(featurename);
                                     }
                                 }
-                                else if (!conflictList.ConflictFeatures.Contains(a))
+                                else if (!conflictList.ConflictFeatures.Contains(conflictFeatureId))
                                 {
-                                    conflictList.ConflictFeatures.Add(a);
+                                    conflictList.ConflictFeatures.Add(conflictFeatureId);
                                 }
                             }
                         }
                         else
                         {
-                            conflictList.ConflictFeatures.Add(a);
+                            conflictList.ConflictFeatures.Add(conflictFeatureId);
                         }
                     }
                     rulesInformation.conflictsDB.Add(conflictList);
@@ -233,26 +233,26 @@ namespace OptionManager
         /// </summary>
         private static Dependency GetDependentorConflictFeatures(String feature, XPathNodeIterator nodeIterator, RulesInformation rulesInformation, IEnumerable<String> enumFeatures, Boolean isDependency)
         {
-            String strA;
-            Boolean hasA = false;
-            List<String> StrLDependency = new List<String>();
+            String dependentFeatureId;
+            Boolean hasWildcard = false;
+            List<String> dependentFeatures = new List<String>();
 
             Dependency dependencyFeature = new Dependency();
             dependencyFeature.FeatureId = feature;
 
             foreach (XPathNavigator xmlNodeIteratorDependent in nodeIterator)
             {
-                strA = xmlNodeIteratorDependent.GetAttribute(Strings.AttribFeature, "");
-                hasA = false;
-                if (strA.Contains(Strings.star))
+                dependentFeatureId = xmlNodeIteratorDependent.GetAttribute(Strings.AttribFeature, "");
+                hasWildcard = false;
+                if (dependentFeatureId.Contains(Strings.star))
                 {
-                    var aLength = strA.Length;
-                    if (strA.Substring(aLength - 1) != Strings.star)
+                    var idLength = dependentFeatureId.Length;
+                    if (dependentFeatureId.Substring(idLength - 1) != Strings.star)
                     {
-                        throw new OptionManagerException(Strings.FeatureFormatError + strA);
+                        throw new OptionManagerException(Strings.FeatureFormatError + dependentFeatureId);
                     }
 
-                    String[] wildcardedFullFeatureName = strA.Split(Strings.star[0]); // Fully qualified with '*'.
+                    String[] wildcardedFullFeatureName = dependentFeatureId.Split(Strings.star[0]); // Fully qualified with '*'.
                     //list of features which is to be contained by the dependent or conflicting element
                     //the list of features(the elements of this list) could also be not imported . if so, the dependency cannot come into play.so ignore those
                     List<string> enumDependentFeatures = new List<string>();
@@ -269,22 +269,22 @@ namespace OptionManager
                     //copy features
                     foreach (var item in enumDependentFeatures)
                     {
-                        StrLDependency.Add(item);
+                        dependentFeatures.Add(item);
                     }
-                    hasA = true;
+                    hasWildcard = true;
                 }
-                if (!hasA)
+                if (!hasWildcard)
                 {
-                    StrLDependency.Add(strA);
+                    dependentFeatures.Add(dependentFeatureId);
                 }
             }
             if (isDependency)
             {
-                dependencyFeature.DependencyAndFeatures = StrLDependency;
+                dependencyFeature.DependencyAndFeatures = dependentFeatures;
             }
             else
             {
-                dependencyFeature.DependencyORFeatures = StrLDependency;
+                dependencyFeature.DependencyORFeatures = dependentFeatures;
             }
 
             return dependencyFeature;
@@ -301,7 +301,6 @@ namespace OptionManager
         {
             try
             {
-                RulesInformation rulesRef = new RulesInformation();
                 IXPathNavigable objNav = Utility.ReadXmlFile(productManifest);
                 return GetConstraintsInformation(objNav);
             }
@@ -363,22 +362,22 @@ namespace OptionManager
             }
             List<Conflict> lstConflict = new List<Conflict>();
 
-            foreach (Conflict objConflictX in conflictsDB)
+            foreach (Conflict objConflict in conflictsDB)
             {
-                if (objConflictX.FeatureId.ToLower(CultureInfo.InvariantCulture) == featureId.ToLower(CultureInfo.InvariantCulture))
+                if (objConflict.FeatureId.ToLower(CultureInfo.InvariantCulture) == featureId.ToLower(CultureInfo.InvariantCulture))
                 {
-                    lstConflict.Add(objConflictX);
+                    lstConflict.Add(objConflict);
                     continue;
                 }
 
-                if (objConflictX.FeatureId.Contains(Strings.star))
+                if (objConflict.FeatureId.Contains(Strings.star))
                 {
-                    String[] wildcardedFullFeatureName = objConflictX.FeatureId.Split(Strings.star[0]); // Fully qualified with '*'.
+                    String[] wildcardedFullFeatureName = objConflict.FeatureId.Split(Strings.star[0]); // Fully qualified with '*'.
                     if (featureId.Contains(wildcardedFullFeatureName[0]))
                     {
                         Conflict tempConflict = new Conflict();
                         tempConflict.FeatureId = featureId;
-                        foreach (String conflictfeature in objConflictX.ConflictFeatures)
+                        foreach (String conflictfeature in objConflict.ConflictFeatures)
                         {
                             tempConflict.ConflictFeatures.Add(conflictfeature);
                         }
@@ -388,11 +387,11 @@ namespace OptionManager
                 }
 
 
-                foreach (String strValue in objConflictX.ConflictFeatures)
+                foreach (String strValue in objConflict.ConflictFeatures)
                 {
                     if (strValue.Contains(Strings.star))
                     {
-                        if (objConflictX.FeatureId.ToLower(CultureInfo.InvariantCulture) != Strings.EDA_qLower)
+                        if (objConflict.FeatureId.ToLower(CultureInfo.InvariantCulture) != Strings.ConflictGroupIdLower)
                         {
                             continue;
                         }
@@ -401,27 +400,27 @@ namespace OptionManager
                         {
                             continue;
                         }
-                        lstConflict.Add(objConflictX);
+                        lstConflict.Add(objConflict);
                         break;
                     }
 
                     if (strValue.ToLower(CultureInfo.InvariantCulture) == featureId.ToLower(CultureInfo.InvariantCulture))
                     {
-                        if (objConflictX.FeatureId.Contains(Strings.star))
+                        if (objConflict.FeatureId.Contains(Strings.star))
                         {
                             var newItem = new List<String>();
-                            foreach (String _ in objConflictX.ConflictFeatures)
+                            foreach (String conflictFeature in objConflict.ConflictFeatures)
                             {
-                                newItem.Add(_);
+                                newItem.Add(conflictFeature);
                             }
-                            String[] wildcardedConflictName = objConflictX.FeatureId.Split(Strings.star[0]); // Fully qualified with '*'.
+                            String[] wildcardedConflictName = objConflict.FeatureId.Split(Strings.star[0]); // Fully qualified with '*'.
 
                             foreach (var featurename in enumFeatures)
                             {
                                 if (featurename.Contains(wildcardedConflictName[0]))
                                 {
                                     Conflict tempConflict = new Conflict();
-                                    tempConflict.FeatureId = Strings.EDA_qLower;
+                                    tempConflict.FeatureId = Strings.ConflictGroupIdLower;
                                     tempConflict.ConflictFeatures = newItem;
                                     tempConflict.ConflictFeatures.Add(featurename);
                                     lstConflict.Add(tempConflict);
@@ -429,7 +428,7 @@ namespace OptionManager
                             }
                             continue;
                         }
-                        lstConflict.Add(objConflictX);
+                        lstConflict.Add(objConflict);
                         break;
                     }
                 }

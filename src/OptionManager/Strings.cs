@@ -13,8 +13,8 @@ namespace OptionManager
         internal const string AndXPath = "And";
         internal const string ORXPath = "Or";
         internal const string star = "*";
-        internal const string EDA_q = "EDA_Q";
-        internal const string EDA_qLower = "eda_q";
+        internal const string ConflictGroupId = "EDA_Q";
+        internal const string ConflictGroupIdLower = "eda_q";
         internal const string FeatureFormatError = "Invalid feature id format, '*' is allowed only at the end: ";
         internal const string InvalidFeatureID = "Invalid feature id";
     }
