@@ -34,7 +34,7 @@ public class RoboticsOption
 
         selectionDB = new List<Feature>[5];
 
-        for (int selectionDBsCounter = 0; selectionDBsCounter < 5; selectionDBsCounter++)
+        for (int selectionDBsCounter = 0; selectionDBsCounter < selectionDB.Length; selectionDBsCounter++)
             selectionDB[selectionDBsCounter] = new List<Feature>();
 
         addedProductsInfo = new List<ProductInformation>();
@@ -296,7 +296,7 @@ public class RoboticsOption
     /// </summary>
     public void ClearSelection()
     {
-        for (int counter = 0; counter < 5; counter++)
+        for (int counter = 0; counter < selectionDB.Length; counter++)
         {
             List<Feature> features = selectionDB[counter];
             features.Clear();
@@ -627,7 +627,7 @@ public class RoboticsOption
             }
 
             // Update selectionDB with transformed dependent features and the current feature.
-            SelectionItems finalListOfSelctions = RstoreDependencyORFeatures(result, robotNumber);
+            SelectionItems finalListOfSelctions = RestoreDependencyORFeatures(result, robotNumber);
 
             if (finalListOfSelctions.DependencySelections.Count == 1)
             {
@@ -847,7 +847,7 @@ public class RoboticsOption
     /// </summary>
     /// <param name="featureId">Feature name.</param>
     /// <param name="selectionDBIndex">selection DBIndex</param>
-    internal void GetOptionFeatuers(string featureId, int selectionDBIndex)
+    internal void GetOptionFeatures(string featureId, int selectionDBIndex)
     {
         Dictionary<string, List<string>> tempDB = new Dictionary<string, List<string>>();
 
@@ -1026,9 +1026,9 @@ public class RoboticsOption
 
         Stack<Feature> currentDependencySelection = new Stack<Feature>();
         string selectedDependencyOption = GetParentDependentFeature(robotNumber);
-        bool hasLicense = false;
+        bool isOptionFound = false;
         
-        TransformDependencyORFeatures(featureId, robotNumber, selectedDependencyOption, ref hasLicense, ref tranformedDependencyOption);
+        TransformDependencyORFeatures(featureId, robotNumber, selectedDependencyOption, ref isOptionFound, ref tranformedDependencyOption);
                                                             
         foreach (string dependencyOption in tranformedDependencyOption)
         {
@@ -1042,7 +1042,7 @@ public class RoboticsOption
     /// <summary>
     /// Collects the dependency features of a feature along the given dependency option.
     /// </summary>
-    private void TransformDependencyORFeatures(string featureId, int robotNumber, string dependencyORFeature, ref bool hasLicense,
+    private void TransformDependencyORFeatures(string featureId, int robotNumber, string dependencyORFeature, ref bool isOptionFound,
                                                ref List<string> tranformedDependencyOption)
     {
         Dependency featureDependency = GetDependentFeatureList(featureId, robotNumber);
@@ -1057,13 +1057,13 @@ public class RoboticsOption
             if (dependencyORFeature == dependencyFeature && !tranformedDependencyOption.Contains(dependencyFeature))
             {
                 tranformedDependencyOption.Add(dependencyFeature);
-                hasLicense = true;
+                isOptionFound = true;
                 break;
             }
 
-            TransformDependencyORFeatures(dependencyFeature, robotNumber, dependencyORFeature, ref hasLicense, ref tranformedDependencyOption);
+            TransformDependencyORFeatures(dependencyFeature, robotNumber, dependencyORFeature, ref isOptionFound, ref tranformedDependencyOption);
 
-            if (hasLicense && !tranformedDependencyOption.Contains(dependencyFeature))
+            if (isOptionFound && !tranformedDependencyOption.Contains(dependencyFeature))
             {
                 tranformedDependencyOption.Add(dependencyFeature);
                 break;
@@ -1077,14 +1077,14 @@ public class RoboticsOption
                 if (!tranformedDependencyOption.Contains(dependencyFeature))
                 {
                     tranformedDependencyOption.Add(dependencyFeature);
-                    hasLicense = true;
+                    isOptionFound = true;
                     break;
                 }
             }
 
-            TransformDependencyORFeatures(dependencyFeature, robotNumber, dependencyORFeature, ref hasLicense, ref tranformedDependencyOption);
+            TransformDependencyORFeatures(dependencyFeature, robotNumber, dependencyORFeature, ref isOptionFound, ref tranformedDependencyOption);
 
-            if (hasLicense)
+            if (isOptionFound)
             {
                 if (!tranformedDependencyOption.Contains(dependencyFeature))
                 {
@@ -1258,7 +1258,7 @@ public class RoboticsOption
         }
     }
 
-    private SelectionItems RstoreDependencyORFeatures(SelectionItems selectionItems, int robotNumber)
+    private SelectionItems RestoreDependencyORFeatures(SelectionItems selectionItems, int robotNumber)
     {
         SelectionItems restoredSelections = new SelectionItems();
         restoredSelections.Status = selectionItems.Status;
@@ -1387,14 +1387,14 @@ public class RoboticsOption
         List<Feature> reverseDependentFeatures = new List<Feature>();
         List<string> dependenceFeatures = new List<string>();
         List<string> childFeatures = new List<string>();
-        bool hasLicense = false;
+        bool isOptionFound = false;
 
         if (feature.FeatureId.StartsWith("Int") || feature.FeatureId.StartsWith("Rsl"))
         {
             // Get Reverse Dependent Features
             string reverseDependentFeature = GetParentDependentFeature(robotNumber);
 
-            TransformDependencyORFeatures(feature.FeatureId, robotNumber, reverseDependentFeature, ref hasLicense, ref dependenceFeatures);
+            TransformDependencyORFeatures(feature.FeatureId, robotNumber, reverseDependentFeature, ref isOptionFound, ref dependenceFeatures);
             GetDependentFeatures(feature.FeatureId, robotNumber, ref childFeatures);
 
             foreach (string childFeature in childFeatures)
@@ -1480,7 +1480,7 @@ public class RoboticsOption
             }
             else if (robotNumber == 0)
             {
-                for (int robotCounter = 1; robotCounter <= 4; robotCounter++)
+                for (int robotCounter = 1; robotCounter < selectionDB.Length; robotCounter++)
                 {
                     if (IsAlreadyExclusiveFeatureSetted(dependenceFeature, robotCounter))
                     {
@@ -1892,7 +1892,7 @@ public class RoboticsOption
                     continue;
                 }
 
-                for (int robotCounter = 1; robotCounter < 5; robotCounter++)
+                for (int robotCounter = 1; robotCounter < selectionDB.Length; robotCounter++)
                 {
                     foreach (Feature selectedOption in selectionDB[robotCounter])
                     {
@@ -1962,7 +1962,7 @@ public class RoboticsOption
     {
         if (selectionDBIndex == 0)
         {
-            for (int robotInternalCounter = 0; robotInternalCounter <= 4; robotInternalCounter++)
+            for (int robotInternalCounter = 0; robotInternalCounter < selectionDB.Length; robotInternalCounter++)
             {
                 List<Feature> selections = selectionDB[robotInternalCounter];
 
@@ -2347,7 +2347,7 @@ public class RoboticsOption
     {
         int usageCount = 0;
 
-        for (int robotCounter = 1; robotCounter <= 4; robotCounter++)
+        for (int robotCounter = 1; robotCounter < selectionDB.Length; robotCounter++)
         {
             foreach (Feature feature in selectionDB[robotCounter])
             {
@@ -2371,7 +2371,7 @@ public class RoboticsOption
     {
         int usageCount = 0;
 
-        for (int robotCounter = 1; robotCounter <= 4; robotCounter++)
+        for (int robotCounter = 1; robotCounter < selectionDB.Length; robotCounter++)
         {
             foreach (Feature feature in selectionDB[robotCounter])
             {
