@@ -2018,7 +2018,7 @@ public class RoboticsOption
 
             if (info.ProductInfo.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture) == pId.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture))
             {
-                if (versionComparison.HasHigherVersion)
+                if (versionComparison.HasHigherOrEqualVersion)
                 {
                     product = info;
                     break;
@@ -2070,7 +2070,7 @@ public class RoboticsOption
             if (productManifest.ProductInfo.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture)
                 == productInformation.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture))
             {
-                if (versionComparison.HasHigherVersion)
+                if (versionComparison.HasHigherOrEqualVersion)
                 {
                     return false;
                 }
@@ -2579,7 +2579,7 @@ public class RoboticsOption
 
             if (productInfo.ProductInfo.Name.Contains(productId.Name))
             {
-                if (versionComparison.HasHigherVersion)
+                if (versionComparison.HasHigherOrEqualVersion)
                 {
                     foreach (MediaInformationContext mediaContext in productInfo.MediaInfo.MediaContextInfo)
                     {

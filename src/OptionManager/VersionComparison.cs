@@ -46,11 +46,6 @@ internal sealed class VersionComparison
     /// </summary>
     public bool HasHigherOrEqualVersion { get { return hasHigherOrEqualVersion; } }
 
-    /// <summary>
-    /// True when the version is at least the other version.
-    /// </summary>
-    public bool HasHigherVersion { get { return hasHigherOrEqualVersion; } }
-
     private static int ToNumber(string part)
     {
         int number;
