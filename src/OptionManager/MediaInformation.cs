@@ -127,9 +127,9 @@ namespace OptionManager
                         else
                         {
                             string[] contextPlatformTypes = platformAttribute.Split(',');
-                            foreach (string p in contextPlatformTypes)
+                            foreach (string platformName in contextPlatformTypes)
                             {
-                                GetPlatformValueFromName(mediaInformationContext, p);
+                                GetPlatformValueFromName(mediaInformationContext, platformName);
                             }
                         }
                     }
@@ -143,10 +143,10 @@ namespace OptionManager
             }
         }
 
-        private static void GetPlatformValueFromName(MediaInformationContext mediaInfoContext, string p)
+        private static void GetPlatformValueFromName(MediaInformationContext mediaInfoContext, string platformName)
         {
             bool blnPlatformStringCorrect = false;
-            string platformCompareString = p.ToLower();
+            string platformCompareString = platformName.ToLower();
 
             if (platformCompareString.ToLower(CultureInfo.InvariantCulture) == PackageManifestSchema.RobotOS)
             {
@@ -168,7 +168,7 @@ namespace OptionManager
 
             if (!blnPlatformStringCorrect)
             {
-                throw new OptionManagerException(Messages.WrongPlatformString + p);
+                throw new OptionManagerException(Messages.WrongPlatformString + platformName);
             }
         }
     }

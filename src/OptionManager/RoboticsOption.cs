@@ -1097,25 +1097,25 @@ public class RoboticsOption
 
     private void GetDependentFeatures(string featureId, int robotnumber, ref List<string> dependenceFeatures)
     {       
-        Dependency features = GetDependentFeatureList(featureId, robotnumber);
+        Dependency dependency = GetDependentFeatureList(featureId, robotnumber);
 
-        if (features != null)
+        if (dependency != null)
         {
-            foreach (string collection in features.DependencyAndFeatures)
+            foreach (string dependencyFeature in dependency.DependencyAndFeatures)
             {
-                if (!dependenceFeatures.Contains(collection))
+                if (!dependenceFeatures.Contains(dependencyFeature))
                 {
-                    dependenceFeatures.Add(collection);
-                    GetDependentFeatures(collection, robotnumber, ref dependenceFeatures);
+                    dependenceFeatures.Add(dependencyFeature);
+                    GetDependentFeatures(dependencyFeature, robotnumber, ref dependenceFeatures);
                 }
             }
 
-            foreach (string collection in features.DependencyORFeatures)
+            foreach (string dependencyFeature in dependency.DependencyORFeatures)
             {
-                if (!dependenceFeatures.Contains(collection))
+                if (!dependenceFeatures.Contains(dependencyFeature))
                 {
-                    dependenceFeatures.Add(collection);
-                    GetDependentFeatures(collection, robotnumber, ref dependenceFeatures);
+                    dependenceFeatures.Add(dependencyFeature);
+                    GetDependentFeatures(dependencyFeature, robotnumber, ref dependenceFeatures);
                 }
             }
         }
@@ -1130,14 +1130,14 @@ public class RoboticsOption
     {
         string parentDependentFeature = null;
 
-        foreach (Feature featureList in selectionDB[robotNumber])
+        foreach (Feature selectedFeature in selectionDB[robotNumber])
         {
-            if (!featureList.FeatureId.StartsWith("Int"))
+            if (!selectedFeature.FeatureId.StartsWith("Int"))
             {
                 continue;
             }
 
-            Dependency dependency = GetDependentFeatureList(featureList.FeatureId, featureList.RobotNumber);
+            Dependency dependency = GetDependentFeatureList(selectedFeature.FeatureId, selectedFeature.RobotNumber);
 
             if (dependency == null)
             {
@@ -1148,9 +1148,9 @@ public class RoboticsOption
             {
                 if (name.StartsWith("Int"))
                 {
-                    Feature currentFeature = new Feature(name, featureList.RobotNumber);
+                    Feature currentFeature = new Feature(name, selectedFeature.RobotNumber);
 
-                    if (selectionDB[featureList.RobotNumber].Contains(currentFeature))
+                    if (selectionDB[selectedFeature.RobotNumber].Contains(currentFeature))
                     {
                         return name;
                     }
@@ -1161,9 +1161,9 @@ public class RoboticsOption
             {
                 if (name.StartsWith("Int"))
                 {
-                    Feature currentFeature = new Feature(name, featureList.RobotNumber);
+                    Feature currentFeature = new Feature(name, selectedFeature.RobotNumber);
 
-                    if (selectionDB[featureList.RobotNumber].Contains(currentFeature))
+                    if (selectionDB[selectedFeature.RobotNumber].Contains(currentFeature))
                     {
                         return name;
                     }
@@ -2155,9 +2155,9 @@ public class RoboticsOption
             }
         }
 
-        foreach (Conflict collection in conflictDB)
+        foreach (Conflict conflict in conflictDB)
         {
-            foreach (string conflictname in collection.ConflictFeatures)
+            foreach (string conflictname in conflict.ConflictFeatures)
             {
                 if (conflictname.Contains("-"))
                 {
@@ -2268,9 +2268,9 @@ public class RoboticsOption
             }
         }
 
-        foreach (Conflict collection in conflictDB)
+        foreach (Conflict conflict in conflictDB)
         {
-            foreach (string conflictname in collection.ConflictFeatures)
+            foreach (string conflictname in conflict.ConflictFeatures)
             {
                 if (conflictname.Contains("-"))
                 {
