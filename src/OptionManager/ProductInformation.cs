@@ -138,7 +138,7 @@ namespace OptionManager
 
                     if (!string.IsNullOrEmpty(platformType))
                     {
-                        if (platformType.Contains("{" + "All" + "}"))
+                        if (platformType.Contains("{All}"))
                         {
                             string[] platformTypes = platformType.Split(new char[] { ',' });
                             foreach (string pType in platformTypes)
@@ -222,7 +222,7 @@ namespace OptionManager
 
                     if (!string.IsNullOrEmpty(platformType))
                     {
-                        if (platformType.Contains("{" + "All" + "}"))
+                        if (platformType.Contains("{All}"))
                         {
                             string[] platformTypes = platformType.Split(new char[] { ',' });
                             foreach (string pType in platformTypes)
@@ -299,7 +299,7 @@ namespace OptionManager
 
                     if (!string.IsNullOrEmpty(platformType))
                     {
-                        if (platformType.Contains("{" + "All" + "}"))
+                        if (platformType.Contains("{All}"))
                         {
                             string[] platformTypes = platformType.Split(new char[] { ',' });
                             foreach (string pType in platformTypes)

@@ -46,7 +46,7 @@ namespace OptionManager
                         string featureState = featureNavigator.GetAttribute("state", "");
                         if (string.IsNullOrEmpty(featureState))
                         {
-                            Feature feature = new Feature(featureNavigator.GetAttribute("id", ""), Convert.ToInt32(0));
+                            Feature feature = new Feature(featureNavigator.GetAttribute("id", ""), 0);
                             feature.FeatureDisplayName = featureNavigator.GetAttribute("displayName", "");
                             reader.features.Add(feature);
                         }
@@ -93,7 +93,7 @@ namespace OptionManager
                         string featureState = featureNavigator.GetAttribute("state", "");
                         if (string.IsNullOrEmpty(featureState))
                         {
-                            Feature feature = new Feature(featureNavigator.GetAttribute("id", ""), Convert.ToInt32(0));
+                            Feature feature = new Feature(featureNavigator.GetAttribute("id", ""), 0);
                             feature.FeatureDisplayName = featureNavigator.GetAttribute("displayName", "");
                             reader.features.Add(feature);
                         }
