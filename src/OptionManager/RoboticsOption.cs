@@ -376,6 +376,7 @@ public class RoboticsOption
                 result.Status = SelectionStatus.CannotBeSelected;
                 return result;
             }
+            throw;
         }
        
         int robotNumber = 0;
@@ -476,6 +477,7 @@ public class RoboticsOption
                 result.Status = SelectionStatus.CannotBeSelected;
                 return result;
             }
+            throw;
         }
 
         if (licenseManagerObject.HasLicense(feature.FeatureId) == false)

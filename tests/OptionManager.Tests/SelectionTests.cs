@@ -22,6 +22,9 @@ namespace OptionManager.Tests
 
             option.ClearSelection();
             Assert.Empty(option.SelectedFeatures);
+
+            OptionManagerException noProduct = Assert.Throws<OptionManagerException>(() => new RoboticsOption().SetFeature(new Feature("Dravevio.Arc", 1)));
+            Assert.Equal("Product Info is null", noProduct.Message);
         }
 
         [Fact]
@@ -118,6 +121,7 @@ namespace OptionManager.Tests
             Assert.Equal(new[] { "Dravevio.Arc" }, spot.ConflictFeatures);
 
             Assert.Equal(SelectionStatus.CannotBeSelected, option.SelectFeature(new Feature("Dravevio.None", 0)).Status);
+            Assert.Throws<OptionManagerException>(() => new RoboticsOption().SelectFeature(new Feature("Dravevio.Vision", 0)));
         }
 
         [Fact]
