@@ -90,7 +90,7 @@ namespace OptionManager
 
                             foreach (var featurename in rulesInformation.enumFeatures)
                             {
-                                if (featurename.Contains(wildcardedFullFeatureName[0]))
+                                if (featurename.StartsWith(wildcardedFullFeatureName[0], StringComparison.Ordinal))
                                 {
                                     idWithoutStar.Add(featurename);
                                 }
@@ -200,7 +200,7 @@ namespace OptionManager
 
                             foreach (var featurename in rulesInformation.enumFeatures)
                             {
-                                if (featurename.Contains(wildcardedFullFeatureName[0]))
+                                if (featurename.StartsWith(wildcardedFullFeatureName[0], StringComparison.Ordinal))
                                 {
                                     if (!conflictList.ConflictFeatures.Contains(featurename))
                                     {
@@ -260,7 +260,7 @@ namespace OptionManager
 
                     foreach (var featurename in enumFeatures)
                     {
-                        if (featurename.Contains(wildcardedFullFeatureName[0]))
+                        if (featurename.StartsWith(wildcardedFullFeatureName[0], StringComparison.Ordinal))
                         {
                             enumDependentFeatures.Add(featurename);
                         }
@@ -373,7 +373,7 @@ namespace OptionManager
                 if (objConflict.FeatureId.Contains(Strings.star))
                 {
                     String[] wildcardedFullFeatureName = objConflict.FeatureId.Split(Strings.star[0]); // Fully qualified with '*'.
-                    if (featureId.Contains(wildcardedFullFeatureName[0]))
+                    if (featureId.StartsWith(wildcardedFullFeatureName[0], StringComparison.Ordinal))
                     {
                         Conflict tempConflict = new Conflict();
                         tempConflict.FeatureId = featureId;
@@ -396,7 +396,7 @@ namespace OptionManager
                             continue;
                         }
                         String[] wildcardedFullFeatureName = strValue.Split(Strings.star[0]); // Fully qualified with '*'.
-                        if (!featureId.Contains(wildcardedFullFeatureName[0]))
+                        if (!featureId.StartsWith(wildcardedFullFeatureName[0], StringComparison.Ordinal))
                         {
                             continue;
                         }
@@ -417,7 +417,7 @@ namespace OptionManager
 
                             foreach (var featurename in enumFeatures)
                             {
-                                if (featurename.Contains(wildcardedConflictName[0]))
+                                if (featurename.StartsWith(wildcardedConflictName[0], StringComparison.Ordinal))
                                 {
                                     Conflict tempConflict = new Conflict();
                                     tempConflict.FeatureId = Strings.ConflictGroupIdLower;

@@ -31,7 +31,7 @@ namespace OptionManager.Tests
         [Fact]
         public void WildcardsExpandOverTheManifestFeaturesAndMustEndTheId()
         {
-            string features = "<Features><Feature Id=\"Dravevio.Cam1\" /><Feature Id=\"Dravevio.Cam2\" /><Feature Id=\"Dravevio.Arc\" /></Features>";
+            string features = "<Features><Feature Id=\"Dravevio.Cam1\" /><Feature Id=\"Dravevio.Cam2\" /><Feature Id=\"Dravevio.Arc\" /><Feature Id=\"Acme.Dravevio.Cam3\" /></Features>";
             string rules = "<Rules><Dependency Feature=\"Dravevio.Cam*\"><And Feature=\"Dravevio.Arc\" /></Dependency>" +
                            "<Conflict><And Feature=\"Dravevio.Cam*\" /></Conflict></Rules>";
             RulesInformation information = RulesInformation.GetConstraintsInformation(TestData.Stream(TestData.Manifest("Dravevio.X", "X", "1.0", features + rules)));
@@ -39,6 +39,8 @@ namespace OptionManager.Tests
             Assert.Equal(new[] { "Dravevio.Arc" }, information.GetDependency("Dravevio.Cam2").DependencyAndFeatures);
             Assert.Contains("Dravevio.Cam2", information.GetConflicts("Dravevio.Cam1").ConflictFeatures);
             Assert.DoesNotContain("Dravevio.Arc", information.GetConflicts("Dravevio.Cam1").ConflictFeatures);
+            Assert.Null(information.GetDependency("Acme.Dravevio.Cam3"));
+            Assert.DoesNotContain("Acme.Dravevio.Cam3", information.GetConflicts("Dravevio.Cam1").ConflictFeatures);
 
             RulesInformation named = RulesInformation.GetConstraintsInformation(TestData.Stream(TestData.Manifest("Dravevio.X", "X", "1.0", features +
                 "<Rules><Conflict Feature=\"Dravevio.Spot\"><And Feature=\"Dravevio.Cam*\" /><And Feature=\"Dravevio.Arc\" /></Conflict></Rules>")));
