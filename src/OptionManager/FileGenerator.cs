@@ -28,7 +28,7 @@ namespace OptionManager
                     if (featureaddinfo == null)
                     {
                         memWriter.Close();
-                        keyidFilestrm.Close();
+                        keyidFilestrm?.Close();
                         throw new ArgumentException("Selected feature id is not valid!");
                     }
 
@@ -226,7 +226,7 @@ namespace OptionManager
             }
 
 
-            XmlTextWriter xmlDoc = new XmlTextWriter(settingsInputData.SettingsFilePath, System.Text.Encoding.UTF8);
+            using XmlTextWriter xmlDoc = new XmlTextWriter(settingsInputData.SettingsFilePath, System.Text.Encoding.UTF8);
             
             xmlDoc.WriteStartDocument(true);
             xmlDoc.Formatting = Formatting.Indented;
@@ -295,7 +295,7 @@ namespace OptionManager
             }
 
             //Perform all checks required before performing any action as you dont want to fail in the middle of File generation
-            FileStream keyidFilestrm = new FileStream(keyIdInputData.KeyIdFilePath, FileMode.Create, FileAccess.Write);
+            FileStream keyidFilestrm = null;
             MemoryStream memWriter = new MemoryStream();
 
             try
@@ -334,7 +334,7 @@ namespace OptionManager
                                     if (featureaddinfo == null)
                                     {
                                         memWriter.Close();
-                                        keyidFilestrm.Close();
+                                        keyidFilestrm?.Close();
                                         throw new ArgumentException(
                                             String.Format(CultureInfo.InvariantCulture,
                                                           "Selected feature id {0} is NOT valid!",
@@ -394,14 +394,15 @@ namespace OptionManager
                         }
                     }
                 }
+                keyidFilestrm = new FileStream(keyIdInputData.KeyIdFilePath, FileMode.Create, FileAccess.Write);
+                memWriter.WriteTo(keyidFilestrm);
             }
-            catch (UnauthorizedAccessException)
+            catch (Exception)
             {
                 memWriter.Close();
-                keyidFilestrm.Close();
+                keyidFilestrm?.Close();
                 throw;
             }
-            memWriter.WriteTo(keyidFilestrm);
             memWriter.Close();
             keyidFilestrm.Close();
         }

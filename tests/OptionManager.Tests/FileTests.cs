@@ -91,13 +91,15 @@ namespace OptionManager.Tests
             Assert.Throws<ArgumentException>(() => FileGenerator.GenerateSettingsFile(new SettingsFileInputData(path, new List<Feature>(), new[] { RobotWare }, option)));
             Assert.Throws<OptionManagerException>(() => FileGenerator.GenerateSettingsFile(
                 new SettingsFileInputData(path, option.SelectedFeatures.ToList(), new[] { new ProductId("RobotWare", "7.0", "Dravevio.RobotWare") }, option)));
+            using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
         }
 
         [Fact]
         public void KeyIdFileWritesTheKeysOfTheSelectedFeatures()
         {
             RoboticsOption option = WithArcOnTwoRobots();
-            KeyIdFileInputData input = new KeyIdFileInputData(new[] { new ProductSelectedOptionsInfo(option.SelectedFeatures.ToList(), RobotWare, null) });
+            List<Feature> selected = option.SelectedFeatures.ToList();
+            KeyIdFileInputData input = new KeyIdFileInputData(new[] { new ProductSelectedOptionsInfo(selected, RobotWare, null) });
             input.KeyIdFilePath = TestData.TempPath();
             input.RoboticsOptionObject = option;
             input.UniversalRobotsInfo = new List<UniversalRobotInfo>();
@@ -108,6 +110,10 @@ namespace OptionManager.Tests
             string[] lines = File.ReadAllLines(input.KeyIdFilePath);
             Assert.Equal(new[] { "", "[Base]", "\tBASE\t:1111-2222 ;", "[Arc Welding]", "\tARC_1\t:3333-4444 ;" }, lines.Take(5));
             Assert.Contains("\tARC_2\t:3333-4444 ;", lines);
+
+            selected.Add(new Feature("Dravevio.None", 0));
+            Assert.Throws<OptionManagerException>(() => FileGenerator.GenerateKeyIdFile(input));
+            Assert.Equal(lines, File.ReadAllLines(input.KeyIdFilePath));
 
             Assert.Throws<ArgumentException>(() => FileGenerator.GenerateKeyIdFile(new KeyIdFileInputData(null)));
             input.RobotsInfo.Clear();
